@@ -108,6 +108,7 @@ namespace Prirenor.Cloud.Sites
 
             services.AddMvc(options =>
             {
+                options.EnableEndpointRouting = false;
                 options.RespectBrowserAcceptHeader = true;
                 options.FormatterMappings.SetMediaTypeMappingForFormat("image", "image/png");
                 options.FormatterMappings.SetMediaTypeMappingForFormat("image", "image/jpeg");

@@ -1,0 +1,6 @@
+namespace Prirenor.Cloud.Sites.Services.Audit.Logs
+{
+    public interface IAuditLogger
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace Prirenor.Cloud.Sites.Services.Audit.Logs.Services.DA.Util
+{
+    public class AuditLogHelper : IAuditLogHelper
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using Prirenor.Cloud.Sites.Services.Audit.Logs.Services;
+
+namespace Prirenor.Cloud.Sites.Services.Audit.Logs.Services.TableStorage
+{
+    public class TableStorageLoggerService : IAuditLoggerService
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using Prirenor.Cloud.Sites.Services.Interfaces;
+
+namespace Prirenor.Cloud.Sites.Services.Data
+{
+    public class AzureStorage : IAzureStorage
+    {
+    }
+}

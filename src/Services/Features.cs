@@ -1,0 +1,9 @@
+namespace Prirenor.Cloud.Sites.Services
+{
+    /// <summary>
+    /// Settings of the section Features
+    /// </summary>
+    public class Features
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using Microsoft.AspNetCore.Mvc.Filters;
+
+namespace Prirenor.Cloud.Sites.Services.Filters
+{
+    public class oAuthAuthenticationAttribute : ActionFilterAttribute
+    {
+    }
+}

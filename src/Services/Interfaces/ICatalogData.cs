@@ -1,0 +1,6 @@
+namespace Prirenor.Cloud.Sites.Services.Interfaces
+{
+    public interface ICatalogData
+    {
+    }
+}
