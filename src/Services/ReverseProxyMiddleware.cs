@@ -43,9 +43,9 @@ namespace Prirenor.Cloud.Sites.Services
             }
             foreach (var header in context.Request.Headers.Where(h => h.Key != HeaderNames.Host))
             {
-                if (!request.Headers.TryAddWithoutValidation(header.Key, header.Value.ToArray()))
+                if (!request.Headers.TryAddWithoutValidation(header.Key, header.Value.AsEnumerable()))
                 {
-                    request.Content?.Headers.TryAddWithoutValidation(header.Key, header.Value.ToArray());
+                    request.Content?.Headers.TryAddWithoutValidation(header.Key, header.Value.AsEnumerable());
                 }
             }
 
