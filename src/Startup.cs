@@ -110,11 +110,11 @@ namespace Prirenor.Cloud.Sites
             {
                 options.EnableEndpointRouting = false;
                 options.RespectBrowserAcceptHeader = true;
-                options.FormatterMappings.SetMediaTypeMappingForFormat("image", "image/png");
+                options.FormatterMappings.SetMediaTypeMappingForFormat("png", "image/png");
                 options.FormatterMappings.SetMediaTypeMappingForFormat("image", "image/jpeg");
-                // This is a global filter, so every non-GET MVC action needs a valid token unless
-                // it opts out.
-                options.Filters.Add(new ValidateAntiForgeryTokenAttribute());
+                // This is a global filter, so every MVC action but GET, HEAD, OPTIONS and TRACE
+                // needs a valid token unless it opts out.
+                options.Filters.Add(new AutoValidateAntiforgeryTokenAttribute());
             });
 
             services.Configure<GzipCompressionProviderOptions>(options =>

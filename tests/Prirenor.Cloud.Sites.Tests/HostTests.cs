@@ -5,6 +5,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Threading.Tasks;
+using Microsoft.AspNetCore.Mvc.ApplicationParts;
 using Microsoft.AspNetCore.Server.Kestrel.Core;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
@@ -66,6 +67,12 @@ namespace Prirenor.Cloud.Sites.Tests
             }
             using (var sites = await SitesHost.StartAsync("ContentSecurityPolicy=default-src 'none'", "EnableXiFrameOptionsSameOrigin=true"))
             {
+                // The global antiforgery filter lets a GET to an MVC action through and stops a
+                // POST that carries no token.
+                sites.Host.Services.GetRequiredService<ApplicationPartManager>().ApplicationParts.Add(new AssemblyPart(typeof(PingController).Assembly));
+                Assert.Equal("pong", await sites.Client.GetStringAsync("/api/ping"));
+                Assert.Equal(HttpStatusCode.BadRequest, (await sites.Client.PostAsync("/api/ping", null)).StatusCode);
+
                 var other = await sites.Client.GetAsync("/other.html");
                 Assert.Equal("default-src 'none'", Header(other, "Content-Security-Policy"));
                 Assert.Equal("SAMEORIGIN", Header(other, "X-Frame-Options"));
