@@ -293,10 +293,10 @@ namespace Prirenor.Cloud.Sites
             // The key picks the audit log backend. Only "DataBase" and "TableStorage" are
             // accepted, and any other key throws KeyNotFoundException when the resolver is called,
             // not at startup.
-            services.AddTransient(_ => new AuditLoggerServiceResolver(key => key switch
+            services.AddTransient(serviceProvider => new AuditLoggerServiceResolver(key => key switch
             {
-                "DataBase" => _.GetService<DataBaseLoggerService>(),
-                "TableStorage" => _.GetService<TableStorageLoggerService>(),
+                "DataBase" => serviceProvider.GetService<DataBaseLoggerService>(),
+                "TableStorage" => serviceProvider.GetService<TableStorageLoggerService>(),
                 _ => throw new KeyNotFoundException()
             }));
             #endregion
